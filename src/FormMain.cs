@@ -107,7 +107,7 @@ namespace WinampRemote
 		static string GetConfigPath()
 		{
 			// The settings file sits beside the executable, named after it with ".cfg" appended.
-			string appPath = Path.GetFullPath(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase);
+			string appPath = new Uri(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath;
 			string configPath = appPath + ".cfg";
 
 			return configPath;
