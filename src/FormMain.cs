@@ -363,6 +363,7 @@ namespace WinampRemote
 		{
 			FormAbout frmMsg = new FormAbout();
 			frmMsg.ShowDialog();	
+			frmMsg.Dispose();
 		}
 
 		private void miLike_Click(object sender, System.EventArgs e)
@@ -407,6 +408,7 @@ namespace WinampRemote
 		{
 			FormSettings frmSettings = new FormSettings();
 			DialogResult res = frmSettings.ShowDialog();
+			frmSettings.Dispose();
 			
 			if (res == DialogResult.OK )
 			{

@@ -141,12 +141,14 @@ namespace WinampRemote.Tests
 		public void AboutShowsTitleAndClosesWithOk()
 		{
 			FormMain form = NewFormMain();
+			string title = null;
 			Form about = WithDialog(form, "About", delegate(Form dialog)
 			{
+				title = Text(dialog, "lblTitle");
 				Item(dialog.Menu, "OK").PerformClick();
 			});
 			Assert.IsType<FormAbout>(about);
-			Assert.Equal(form.Text, Text(about, "lblTitle"));
+			Assert.Equal(form.Text, title);
 		}
 
 		[Fact]
