@@ -20,10 +20,9 @@ namespace WinampRemote.Properties
             get
             {
                 // Created on first use only; later calls return the same manager.
-                if ((_resMgr == null))
+                if (_resMgr == null)
                 {
-                    System.Resources.ResourceManager temp = new System.Resources.ResourceManager("WinampRemote.Properties.Resources", typeof(Resources).Assembly);
-                    _resMgr = temp;
+                    _resMgr = new System.Resources.ResourceManager("WinampRemote.Properties.Resources", typeof(Resources).Assembly);
                 }
                 return _resMgr;
             }
