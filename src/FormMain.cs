@@ -108,9 +108,8 @@ namespace WinampRemote
 		{
 			// The settings file sits beside the executable, named after it with ".cfg" appended.
 			string appPath = new Uri(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath;
-			string configPath = appPath + ".cfg";
 
-			return configPath;
+			return appPath + ".cfg";
 		}
 
 		void Reset()
